@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Reflection;
@@ -61,7 +62,7 @@ namespace Encore.BusinessAreas.Infrastructure.Contracts
             // add a new dictionary for the derived factory class, if one does not already exist
             if ( !_typesByFactory.ContainsKey(GetType()) )
             {
-                _typesByFactory.Add(GetType(), new Dictionary<Type, Type>());
+                _typesByFactory.TryAdd(GetType(), new Dictionary<Type, Type>());
             }
 
             string lastAssemblyName = null;
@@ -168,7 +169,7 @@ namespace Encore.BusinessAreas.Infrastructure.Contracts
         /// <summary>
         /// Cached types from registered factories
         /// </summary>
-        private static Dictionary<Type, Dictionary<Type, Type>> _typesByFactory = new Dictionary<Type, Dictionary<Type, Type>>();
+        private static ConcurrentDictionary<Type, Dictionary<Type, Type>> _typesByFactory = new ConcurrentDictionary<Type, Dictionary<Type, Type>>();
 
         /// <summary>
         /// Thread lock object
