@@ -25,7 +25,7 @@ namespace Encore.BusinessAreas.Infrastructure.Contracts.Configuration
         }
 
         /// <summary>
-        /// The name of the implementatio class to register against the interface (mandatory)
+        /// The name of the implementation class to register against the interface (mandatory)
         /// </summary>
         [ConfigurationProperty("class", IsRequired = true)]
         public string Class

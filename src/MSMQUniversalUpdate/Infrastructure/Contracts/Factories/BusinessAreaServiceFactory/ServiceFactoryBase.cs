@@ -22,7 +22,7 @@ namespace Encore.BusinessAreas.Infrastructure.Contracts
         /// <summary>
         /// Helper method to instantiate new type instances at runtime
         /// </summary>
-        /// <typeparam name="T">the interface that was used to reference the type instaince to be created</typeparam>
+        /// <typeparam name="T">the interface that was used to reference the type instance to be created</typeparam>
         /// <param name="constructorArgs">an array of parameters to pass to the constructor</param>
         /// <returns>a new instance of the class that fulfils the type that is requested</returns>
         protected T GetObjectWithParameters<T>(params object[] constructorArgs)
@@ -47,7 +47,7 @@ namespace Encore.BusinessAreas.Infrastructure.Contracts
         /// <summary>
         /// Helper method to instantiate new type instances at runtime
         /// </summary>
-        /// <typeparam name="T">the interface that was used to reference the type instaince to be created</typeparam>
+        /// <typeparam name="T">the interface that was used to reference the type instance to be created</typeparam>
         /// <returns>a new instance of the class that fulfils the type that is requested</returns>
         public T GetObject<T>()
         {
